@@ -56,7 +56,6 @@ public class VehicleScript : MonoBehaviour {
 				Invoke ("CoinsCollection_Pick", 10f);
 				Invoke ("DoorClose", 12f);
 				Invoke ("busStopFuncOff", 15f);
-				Invoke ("CoinsCollection", 10f);
 				camCheck = false;
 			}
 		}
@@ -64,25 +63,21 @@ public class VehicleScript : MonoBehaviour {
 
 			print ("BusStop_Drop");
 
-			// These calls sit outside the check guard, so they are queued again on every step the
-			// bus stays in the drop trigger.
-			Invoke ("IsKinematicActive", 0.8f);
-
-			// Queues the drop sequence once: snap at 1 s, door open at 2.5 s, passengers out at 6
-			// s, door close and 80 coins at 10 s, level complete at 12 s.
+			// Queues the drop sequence once: freeze at 0.8 s, snap at 1 s, door open at 2.5 s,
+			// passengers out at 6 s, door close and 80 coins at 10 s, level complete and release at 12 s.
 			if (check == false) {
 
 				
+					Invoke ("IsKinematicActive", 0.8f);
 					Invoke ("DropFunc", 1f);
 					Invoke ("DoorOpen", 2.5f);
 					Invoke ("passengerOn", 6f);
 					Invoke ("DoorClose", 10f);
 					Invoke ("CoinsCollection_Drop", 10f);
 					Invoke ("levelComplete", 12f);
+					Invoke ("IsKinematicDeActive", 12f);
 					check = true;
 			}
-
-			Invoke ("IsKinematicDeActive", 12f);
 
 		}
 

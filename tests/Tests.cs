@@ -27,6 +27,8 @@ public class Jobs {
 
 	[Fact]
 	public void PickUpStopPaysClosesTheDoorAndReleasesTheBus () {
+		var errors = new System.IO.StringWriter ();
+		System.Console.SetError (errors);
 		var vehicle = Start (0);
 		RunTo (9.95f);
 		Assert.Null (vehicle.coins_Text.text);
@@ -39,6 +41,7 @@ public class Jobs {
 		Assert.False (Program.pick.GetComponent<BoxCollider> ().enabled);
 		Assert.True (Shown (Program.drop, 0) && Shown (Program.drop, 1));
 		Assert.True (vehicle.rccMainCamera.activeSelf);
+		Assert.Empty (errors.ToString ());
 	}
 
 	[Fact]
@@ -79,6 +82,9 @@ public class Jobs {
 		Assert.Equal ("130", vehicle.coins_Text.text);
 		Assert.True (Program.levelCompletePanel.activeSelf);
 		Assert.Equal (level + 1, PlayerPrefs.GetInt ("Level"));
+		// Still in the drop trigger, the bus stays released.
+		RunTo (Time.time + 1);
+		Assert.False (Program.bus.GetComponent<Rigidbody> ().isKinematic);
 	}
 
 	[Theory]
