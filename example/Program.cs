@@ -17,28 +17,28 @@ public static class Program {
 	// route LEVEL | crash TAG | timeover | cam | shop
 	public static void Main (string[] args) {
 
-		string job = args.Length > 0 ? args[0] : "route";
+		string scene = args.Length > 0 ? args[0] : "route";
 		Scene ();
-		if (job == "route") {
+		if (scene == "route") {
 			PlayerPrefs.SetInt ("Level", args.Length > 1 ? int.Parse (args[1]) : 1);
 			Route ();
-		} else if (job == "shop") {
+		} else if (scene == "shop") {
 			Engine.Frame (0.1f);
 			Console.WriteLine ("shop item " + (shopLock == null ? "unlocked" : "locked") + ", price " + (weaponMoney.activeSelf ? "shown" : "hidden") + ", select " + (select.GetComponent<Image> ().enabled ? "shown" : "hidden"));
 		} else {
 			// On the road, away from both stops.
 			bus.transform.position = new Vector3 (0, 0, 100);
 			Frame ();
-			if (job == "crash") {
+			if (scene == "crash") {
 				car.speed = 30;
 				var other = new GameObject ("Car") { tag = args.Length > 1 ? args[1] : "Traffic" };
 				other.AddComponent<Rigidbody> ();
 				bus.SendMessage ("OnCollisionEnter", new Collision { gameObject = other });
-			} else if (job == "timeover")
+			} else if (scene == "timeover")
 				bus.GetComponent<VehicleScript> ().TimeOver ();
 			else
 				bus.GetComponent<VehicleScript> ().CamFunc ();
-			for (float end = Time.time + (job == "crash" ? 7 : 1); Time.time < end;)
+			for (float end = Time.time + (scene == "crash" ? 7 : 1); Time.time < end;)
 				Frame ();
 		}
 	}

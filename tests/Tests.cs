@@ -6,7 +6,7 @@ using Xunit;
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
 
 // Each test lays out the example's scene and runs it as the example does, one frame of 0.1 s at a time.
-public class Jobs {
+public class Tests {
 
 	static VehicleScript Start (float speed, bool onRoad = false) {
 		PlayerPrefs.DeleteAll ();
